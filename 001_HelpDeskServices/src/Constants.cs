@@ -1,0 +1,7 @@
+namespace HelpDesk.Services
+{
+    public static class Constants
+    {
+        public static string CustomFieldNamesSeparator => ",";
+    }
+}

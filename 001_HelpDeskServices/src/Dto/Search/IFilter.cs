@@ -1,0 +1,7 @@
+namespace HelpDesk.Services.Dto.Search
+{
+    public interface IFilter
+    {
+        string Type { get; }
+    }
+}

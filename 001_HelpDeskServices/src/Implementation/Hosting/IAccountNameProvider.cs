@@ -1,0 +1,7 @@
+namespace HelpDesk.Services.Implementation.Hosting
+{
+    public interface IAccountNameProvider
+    {
+        string AccountName { get; }
+    }
+}

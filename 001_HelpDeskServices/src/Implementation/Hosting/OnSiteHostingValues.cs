@@ -1,0 +1,7 @@
+namespace HelpDesk.Services.Implementation.Hosting
+{
+    public class OnSiteHostingValues : IAccountNameProvider
+    {
+        public string AccountName => "local";
+    }
+}

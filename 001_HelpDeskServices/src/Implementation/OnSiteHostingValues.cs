@@ -1,0 +1,12 @@
+using HelpDesk.Services.Extensions;
+
+namespace HelpDesk.Services.Implementation
+{
+    /// <summary>
+    /// On-site hosting always uses the single account "local".
+    /// </summary>
+    public class OnSiteHostingValues : IAccountNameProvider
+    {
+        public string AccountName => "local";
+    }
+}

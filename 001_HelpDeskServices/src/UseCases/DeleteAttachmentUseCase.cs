@@ -1,0 +1,37 @@
+using System;
+using System.Net;
+using System.Threading.Tasks;
+using HelpDesk.Services.Attributes;
+using HelpDesk.Services.Dto;
+using HelpDesk.Services.Implementation;
+using HelpDesk.Services.UseCases.Asserts;
+
+namespace HelpDesk.Services.UseCases
+{
+    [UseCase]
+    public class DeleteAttachmentUseCase
+    {
+        private readonly TpAttachmentClient _tpAttachmentClient;
+        private readonly GetRequestsUseCase _getRequestsUseCase;
+        private readonly AssertUserIsEditingOwnRequestUseCase _assertUserIsEditingOwnRequestUseCase;
+
+        public DeleteAttachmentUseCase(TpAttachmentClient tpAttachmentClient, 
+            GetRequestsUseCase getRequestsUseCase,
+            AssertUserIsEditingOwnRequestUseCase assertUserIsEditingOwnRequestUseCase)
+        {
+            _tpAttachmentClient = tpAttachmentClient;
+            _getRequestsUseCase = getRequestsUseCase;
+            _assertUserIsEditingOwnRequestUseCase = assertUserIsEditingOwnRequestUseCase;
+        }
+
+        public async Task Delete(int requestId, int attachmentId)
+        {
+            Request request = await _getRequestsUseCase.GetById(requestId);
+            if (request != null)
+            {
+                await _assertUserIsEditingOwnRequestUseCase.Assert(request, "You are not allowed to delete this attachment");
+                HttpStatusCode code = await _tpAttachmentClient.DeleteAttachment(attachmentId);
+            }
+        }
+    }
+}

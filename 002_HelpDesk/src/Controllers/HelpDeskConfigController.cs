@@ -1,0 +1,41 @@
+using HelpDesk.Mvc;
+using HelpDesk.Services.Dto;
+using HelpDesk.Services.UseCases;
+using Microsoft.AspNetCore.Mvc;
+
+namespace HelpDesk.Controllers
+{
+    /// <summary>
+    /// Attribute route resolves to api/v1/HelpDeskConfig.
+    /// </summary>
+    [Route("api/v1/[controller]")]
+    [HandleUseCaseExceptions]
+    public class HelpDeskConfigController : Controller
+    {
+        private readonly GetHelpDeskConfigUseCase _getHelpDeskConfigUseCase;
+        private readonly SaveHelpDeskConfigUseCase _saveHelpDeskConfigUseCase;
+
+        public HelpDeskConfigController(GetHelpDeskConfigUseCase getHelpDeskConfigUseCase, SaveHelpDeskConfigUseCase saveHelpDeskConfigUseCase)
+        {
+            _getHelpDeskConfigUseCase = getHelpDeskConfigUseCase;
+            _saveHelpDeskConfigUseCase = saveHelpDeskConfigUseCase;
+        }
+
+        [HttpGet("{token}", Name = "GetByTokenRoute")]
+        public IActionResult Get(string token)
+        {
+            // ObjectResult goes through content negotiation, so the response format follows the
+            // client's Accept header.
+            return new ObjectResult(_getHelpDeskConfigUseCase.Get(token));
+        }
+
+        [HttpPost("{token}")]
+        public IActionResult Post(string token, [FromBody] ConfigDto configDto)
+        {
+            _saveHelpDeskConfigUseCase.Save(token, configDto);
+            // Answers 200 with no body whether or not the token already had a configuration;
+            // failures thrown by the save use case are mapped by HandleUseCaseExceptions.
+            return new StatusCodeResult(200);
+        }
+    }
+}
