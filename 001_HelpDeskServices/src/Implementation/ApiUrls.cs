@@ -14,5 +14,6 @@ namespace HelpDesk.Services.Implementation
         public string ResetPasswordUrl => "api/login/resetPassword";
         public string SendFeedbackUrl => "PageServices/ActionsService.asmx/SendFeedbackFromUser";
         public string BatchSaveUrl => "api/commands/v1/executeMany";
+        public string SearchPluginUrl => "api/searchPlugin/v1/search";
     }
 }

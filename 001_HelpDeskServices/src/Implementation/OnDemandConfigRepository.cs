@@ -1,5 +1,6 @@
 using HelpDesk.Services.Dto;
 using HelpDesk.Services.Extensions;
+using HelpDesk.Services.Implementation.Hosting;
 using HelpDesk.Services.Implementation.ObjectStorage;
 using HelpDesk.Services.Interfaces;
 using Microsoft.AspNetCore.Http;

@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using HelpDesk.Services.Extensions;
+using File = HelpDesk.Services.Dto.File;
 
 namespace HelpDesk.Services.Implementation
 {

@@ -1,4 +1,5 @@
 using HelpDesk.Services.Extensions;
+using HelpDesk.Services.Implementation.Hosting;
 
 namespace HelpDesk.Services.Implementation
 {

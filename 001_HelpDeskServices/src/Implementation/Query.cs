@@ -34,7 +34,7 @@ namespace HelpDesk.Services.Implementation
             return Field(fieldName, BuildSelect(customFields));
         }
 
-        public static string Path(IEnumerable<string> parts)
+        public static string Path(params string[] parts)
         {
             return string.Join(".", parts);
         }

@@ -5,6 +5,7 @@ using HelpDesk.Services.Interfaces.Network;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using IApiUrls = HelpDesk.Services.Interfaces.Network.IApiUrls;
 
 namespace HelpDesk.Services.Implementation
 {
@@ -88,8 +89,8 @@ namespace HelpDesk.Services.Implementation
 		}
 		
 		/// <summary>
-		/// Unlinking deletes the child path under the parent and sends the version header, unlike
-		/// Delete.
+		/// Unlinking deletes the child path under the parent, where
+		/// Delete removes the entity itself.
 		/// </summary>
 		public async Task Detach<TParentEntity, TChildEntity>(
 										int parentEntityId, 
@@ -102,7 +103,7 @@ namespace HelpDesk.Services.Implementation
 
 			var url = $"api/v1/{parentResourceName}.asmx/{parentEntityId}/{childResourceName}/{childEntityId}";
 
-			await _endpoint.Delete(url, includeVersionHeader: true);
+			await _endpoint.Delete(url);
 		}
 	}
 }

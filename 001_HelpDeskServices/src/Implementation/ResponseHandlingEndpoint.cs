@@ -6,6 +6,7 @@ using HelpDesk.Services.Interfaces;
 using HelpDesk.Services.Interfaces.Network;
 using HelpDesk.Services.UseCases.ErrorHandling;
 using HelpDesk.Services.UseCases.Exceptions;
+using IEndpoint = HelpDesk.Services.Interfaces.Network.IEndpoint;
 
 namespace HelpDesk.Services.Implementation
 {

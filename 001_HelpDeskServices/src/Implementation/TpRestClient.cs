@@ -5,6 +5,7 @@ using HelpDesk.Services.Dto;
 using HelpDesk.Services.Interfaces;
 using HelpDesk.Services.Interfaces.Network;
 using RestSharp;
+using IEndpoint = HelpDesk.Services.Interfaces.Network.IEndpoint;
 
 namespace HelpDesk.Services.Implementation
 {

@@ -13,7 +13,7 @@ namespace HelpDesk.Services.Interfaces
 		Task<IRestResponse> Delete(string url, object data = null, bool viaPost = false);
 	}
 
-	public interface IResponseHandlingEndpoint : IEndpoint
+	public interface IResponseHandlingEndpoint : Network.IEndpoint
 	{
 		/// <summary>
 		/// Hides the base Post, so the result depends on the static type of the reference.

@@ -3,9 +3,10 @@ using HelpDesk.Services.Dto;
 using HelpDesk.Services.Interfaces;
 using HelpDesk.Services.Interfaces.Network;
 using System.Threading.Tasks;
-using HelpDesk.Services.Dto.Requests;
 using HelpDesk.Services.Extensions;
 using System.Text.RegularExpressions;
+using IApiUrls = HelpDesk.Services.Interfaces.Network.IApiUrls;
+using IEndpoint = HelpDesk.Services.Interfaces.Network.IEndpoint;
 
 namespace HelpDesk.Services.UseCases
 {

@@ -3,6 +3,8 @@ using System.Threading.Tasks;
 using HelpDesk.Services.Attributes;
 using HelpDesk.Services.Dto;
 using HelpDesk.Services.Interfaces.Network;
+using HelpDesk.Services.Interfaces;
+using IApiUrls = HelpDesk.Services.Interfaces.Network.IApiUrls;
 
 namespace HelpDesk.Services.UseCases
 {

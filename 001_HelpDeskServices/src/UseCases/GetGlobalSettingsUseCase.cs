@@ -22,7 +22,7 @@ namespace HelpDesk.Services.UseCases
         /// </summary>
         public async Task<GlobalSettings> Get()
         {
-            var settings = await _repository.GetAll<GlobalSettings>(new QueryParameters { Select = Query.BuildSelect("Id", "AppHostAndPath", "NotifyRequester", "NotifyAutoCreatedRequester") });
+            var settings = await _repository.GetAll<GlobalSettings>(new QueryParameters { Select = Query.BuildSelect(new[] { "Id", "AppHostAndPath", "NotifyRequester", "NotifyAutoCreatedRequester" }) });
             return settings.Single();
         }
     }

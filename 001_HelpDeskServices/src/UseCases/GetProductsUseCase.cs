@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using HelpDesk.Services.Attributes;
-using HelpDesk.Services.Builders;
 using HelpDesk.Services.Dto;
 using HelpDesk.Services.Interfaces;
 

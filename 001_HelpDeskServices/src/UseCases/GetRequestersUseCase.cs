@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using HelpDesk.Services.Attributes;
-using HelpDesk.Services.Builders;
 using HelpDesk.Services.Dto;
 using HelpDesk.Services.Extensions;
 using HelpDesk.Services.Implementation;

@@ -3,7 +3,6 @@ using HelpDesk.Services.Attributes;
 using HelpDesk.Services.Dto;
 using HelpDesk.Services.Interfaces;
 using HelpDesk.Services.UseCases.Exceptions;
-using Tp.Core.Domain;
 
 namespace HelpDesk.Services.UseCases
 {

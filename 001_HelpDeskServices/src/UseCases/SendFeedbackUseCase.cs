@@ -3,6 +3,8 @@ using HelpDesk.Services.Attributes;
 using HelpDesk.Services.Dto;
 using HelpDesk.Services.Interfaces;
 using HelpDesk.Services.Interfaces.Network;
+using IApiUrls = HelpDesk.Services.Interfaces.Network.IApiUrls;
+using IEndpoint = HelpDesk.Services.Interfaces.Network.IEndpoint;
 
 namespace HelpDesk.Services.UseCases
 {

@@ -51,7 +51,7 @@ namespace HelpDesk.Services.UseCases
             {
                 foreach (var file in files)
                 {
-                    await _uploadAttachmentUseCase.UploadAttachment(file.FileName, file.FileName, file.Content, savedFeedback.Id);
+                    await _uploadAttachmentUseCase.UploadAttachment(file.FileName, file.ContentType, file.Content, savedFeedback.Id);
                 }
             }
             catch

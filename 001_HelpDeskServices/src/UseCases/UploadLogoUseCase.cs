@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using HelpDesk.Services.Attributes;
 using HelpDesk.Services.Dto;
 using HelpDesk.Services.Extensions;
+using HelpDesk.Services.Implementation.Hosting;
 using HelpDesk.Services.Interfaces;
 using HelpDesk.Services.UseCases;
 

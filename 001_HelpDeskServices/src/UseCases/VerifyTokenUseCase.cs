@@ -4,6 +4,7 @@ using HelpDesk.Services.Interfaces;
 using HelpDesk.Services.Interfaces.Network;
 using HelpDesk.Services.Extensions;
 using HelpDesk.Services.Implementation;
+using IApiUrls = HelpDesk.Services.Interfaces.Network.IApiUrls;
 
 namespace HelpDesk.Services.UseCases
 {

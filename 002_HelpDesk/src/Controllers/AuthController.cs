@@ -88,7 +88,7 @@ namespace HelpDesk.Controllers
         [HttpPost]
         public async Task<IActionResult> LogOut()
         {
-            await HttpContext.Authentication.SignOutAsync(AuthScheme);
+            await HttpContext.SignOutAsync(AuthScheme);
             
             return NoContent();
         }

@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using HelpDesk.Models;
 using HelpDesk.Mvc;
-using HelpDesk.Services.Exceptions;
 using HelpDesk.Services.Interfaces;
 using HelpDesk.Services.UseCases;
 using Microsoft.AspNetCore.Authorization;

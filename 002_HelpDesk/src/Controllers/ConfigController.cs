@@ -1,7 +1,5 @@
 using System.Threading.Tasks;
-using HelpDesk.Http;
 using HelpDesk.Mvc;
-using HelpDesk.Services.Exceptions;
 using HelpDesk.Services.Interfaces;
 using HelpDesk.Services.UseCases;
 using Microsoft.AspNetCore.Mvc;

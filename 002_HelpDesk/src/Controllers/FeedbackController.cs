@@ -17,6 +17,7 @@ using Microsoft.AspNetCore.Cors;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using File = System.IO.File;
+using FormFile = HelpDesk.Services.Dto.FormFile;
 
 namespace HelpDesk.Controllers
 {
@@ -54,7 +55,7 @@ namespace HelpDesk.Controllers
             {
                 // The page redirects to the error page with code 404, while the API action below
                 // returns a bare 404 under the same setting.
-                return this.RedirectToActionWithDeployPath("ServerError", "Error", new {code = 404});
+                return this.RedirectToActionWithDeployPath("ServerError", "Error", new {statusCode = 404});
             }
 
             ViewBag.IsGlobal = AppConfig.IsGlobal;

@@ -68,7 +68,7 @@ namespace HelpDesk.Filters
         {
             {"Administrator", UserEntityKind.Technician},
             {"User", UserEntityKind.Technician},
-            {"Requester", UserEntityKind.Reqeuester}
+            {"Requester", UserEntityKind.Requester}
         };
 
         private static UserEntityKind GetRole(string claimValue)

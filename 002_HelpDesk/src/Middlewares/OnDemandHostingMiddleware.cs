@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using HelpDesk.Services.Extensions;
+using HelpDesk.Services.Implementation.Hosting;
 using HelpDesk.Services.Interfaces;
 
 namespace HelpDesk.Middlewares

@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using StatsN;
 using HelpDesk.Services.Extensions;
+using HelpDesk.Services.Implementation.Hosting;
 
 namespace HelpDesk.Middlewares
 {

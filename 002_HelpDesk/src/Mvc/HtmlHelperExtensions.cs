@@ -1,7 +1,6 @@
 using System.Linq.Expressions;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.AspNetCore.Mvc.ViewFeatures;
-using Microsoft.AspNetCore.Mvc.ViewFeatures.Internal;
 
 namespace HelpDesk.Mvc
 {
@@ -13,8 +12,7 @@ namespace HelpDesk.Mvc
         /// </summary>
         public static bool IsPropertyInvalid<TModel, TProperty>(this IHtmlHelper<TModel> htmlHelper, Expression<System.Func<TModel, TProperty>> expression)
         {
-            var expressionText = ExpressionHelper.GetExpressionText(expression);
-            var fullHtmlFieldName = htmlHelper.ViewContext.ViewData.TemplateInfo.GetFullHtmlFieldName(expressionText);
+            var fullHtmlFieldName = htmlHelper.NameFor(expression);
             var modelState = htmlHelper.ViewData.ModelState[fullHtmlFieldName];
             return (modelState != null) && (modelState.Errors.Count > 0);
         }

@@ -22,6 +22,7 @@ namespace HelpDesk.Mvc
             if (valueProviderResult.Length > 0 && !string.IsNullOrEmpty(valueProviderResult.FirstValue))
             {
                 bindingContext.Model = valueProviderResult.FirstValue.Split(',').Select(int.Parse).ToArray();
+                bindingContext.Result = ModelBindingResult.Success(bindingContext.Model);
             }
         }
     }

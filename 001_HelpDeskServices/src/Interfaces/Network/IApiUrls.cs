@@ -44,6 +44,11 @@ namespace HelpDesk.Services.Interfaces.Network
         /// <summary>
         /// Address for saving several entities in one call.
         /// </summary>
-        string BatchSaveUrl { get; }        
+        string BatchSaveUrl { get; }
+
+        /// <summary>
+        /// Address of the full-text search command.
+        /// </summary>
+        string SearchPluginUrl { get; }
     }
 }

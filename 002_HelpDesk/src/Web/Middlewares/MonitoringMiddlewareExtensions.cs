@@ -18,7 +18,7 @@ namespace HelpDesk.Web.Middlewares
 				.CreateCounter("errors_count", "Errors count", new[] {"app"});
 
 			Histogram responseTime = Prometheus.Metrics
-				.CreateHistogram("response_time", "Response time", null, new[] { "app", "method", "path", "status" });
+				.CreateHistogram("response_time", "Response time", new[] { "app", "method", "path", "status" });
 
 			app.Use(async (ctx, next) =>
 			{

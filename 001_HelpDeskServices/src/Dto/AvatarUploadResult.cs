@@ -1,0 +1,7 @@
+namespace HelpDesk.Services.Dto
+{
+    public class AvatarUploadResult
+    {
+        public bool Success { get; set; }
+    }
+}

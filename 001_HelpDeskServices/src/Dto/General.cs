@@ -1,0 +1,7 @@
+namespace HelpDesk.Services.Dto
+{
+    public class General : IdHolder
+    {
+        public string Name { get; set; }
+    }
+}

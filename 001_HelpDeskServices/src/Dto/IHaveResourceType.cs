@@ -1,0 +1,7 @@
+namespace HelpDesk.Services.Dto
+{
+    public interface IHaveResourceType
+    {
+        string ResourceType { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace HelpDesk.Services.Dto
+{
+    public class IdHolder
+    {
+        public int? Id { get; set; }
+    }
+}

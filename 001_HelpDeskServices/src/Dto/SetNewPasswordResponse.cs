@@ -1,0 +1,7 @@
+namespace HelpDesk.Services.Dto
+{
+    public class SetNewPasswordResponse
+    {
+        public string Email { get; set; }
+    }
+}

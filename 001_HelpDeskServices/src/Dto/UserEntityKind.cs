@@ -1,0 +1,9 @@
+namespace HelpDesk.Services.Dto
+{
+    public enum UserEntityKind
+    {
+        Unknown,
+        Technician,
+        Requester
+    }
+}

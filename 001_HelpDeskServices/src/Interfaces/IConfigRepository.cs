@@ -1,0 +1,9 @@
+namespace HelpDesk.Services.Interfaces
+{
+    public interface IConfigRepository
+    {
+        IHelpDeskConfig Get();
+        IHelpDeskConfig Get(string accountName);
+        void Save(IHelpDeskConfig config, string account = null);
+    }
+}

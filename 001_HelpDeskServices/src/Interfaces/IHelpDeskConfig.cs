@@ -1,0 +1,6 @@
+namespace HelpDesk.Services.Interfaces
+{
+    public interface IHelpDeskConfig : IHelpDeskAppConfig, IHelpDeskConnectionConfig
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace HelpDesk.Services.UseCases.Exceptions
+{
+    /// <summary>
+    /// Marks the exceptions that HandleUseCaseExceptionsAttribute turns into replies.
+    /// </summary>
+    public interface IUseCaseException : IKnowTheStatusCode
+    {
+    }
+}

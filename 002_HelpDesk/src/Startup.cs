@@ -1,0 +1,105 @@
+using System.Linq;
+using System.Reflection;
+using System.Security.Claims;
+using HelpDesk.Controllers;
+using HelpDesk.Extensions;
+using HelpDesk.Filters;
+using HelpDesk.Middlewares;
+using HelpDesk.Services.Attributes;
+using HelpDesk.Services.Implementation;
+using IAccountNameProvider = HelpDesk.Services.Implementation.Hosting.IAccountNameProvider;
+using HelpDesk.Services.Implementation.Monitoring;
+using HelpDesk.Services.Interfaces;
+using HelpDesk.Services.Interfaces.Network;
+using HelpDesk.Services.UseCases.ErrorHandling;
+using HelpDesk.Web;
+using HelpDesk.Web.Middlewares;
+using HelpDesk.Web.Mvc;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json.Serialization;
+using IApiUrls = HelpDesk.Services.Interfaces.Network.IApiUrls;
+using IEndpoint = HelpDesk.Services.Interfaces.Network.IEndpoint;
+
+namespace HelpDesk
+{
+    public class Startup
+    {
+        private readonly Microsoft.Extensions.Configuration.IConfiguration _configuration;
+        private readonly IHostingEnvironment _env;
+
+        public Startup(Microsoft.Extensions.Configuration.IConfiguration configuration, IHostingEnvironment env)
+        {
+            _configuration = configuration;
+            _env = env;
+            StartupLogs.ConfigureSerilog(env);
+        }
+
+        public void ConfigureServices(IServiceCollection services)
+        {
+            services.AddControllersWithViews()
+                .AddNewtonsoftJson(options => options.SerializerSettings.ContractResolver = new DefaultContractResolver());
+            services.AddCors(options => options.AddPolicy("Allow-All-Origins",
+                policy => policy.AllowAnyOrigin().AllowAnyHeader().AllowAnyMethod()));
+            services.AddAuthentication(AuthController.AuthScheme)
+                .AddCookie(AuthController.AuthScheme, options =>
+                {
+                    options.LoginPath = "/auth/login";
+                    options.AccessDeniedPath = "/" + ErrorController.Name + "/403";
+                });
+            services.AddAuthorization(options =>
+            {
+                options.DefaultPolicy = new AuthorizationPolicyBuilder().AddRequirements(new GuestRequirement()).Build();
+                options.AddPolicy("Guest-Disabled", policy => policy.RequireClaim(ClaimTypes.UserData));
+                options.AddPolicy("Admin-Available", policy => policy.RequireRole("Administrator"));
+            });
+            services.AddScoped<IAuthorizationHandler, GuestAllowedAuthorizationHandler>();
+            services.AddHttpContextAccessor();
+
+            services.AddSingleton<IConfiguration>(new ConfigurationDecorator(_configuration));
+            services.AddScoped<IHelpDeskInfrastructureConfig, HelpDeskInfrastructureConfig>();
+            services.AddSingleton<IConfigRepository>(provider => new ConfigRepositoryMonitoringDecorator(
+                new OnSiteConfigRepository(provider.GetService<IConfiguration>())));
+            services.AddSingleton<IAccountNameProvider, OnSiteHostingValues>();
+            services.AddScoped(provider => provider.GetService<IConfigRepository>().Get());
+            services.AddScoped<IHelpDeskAppConfig>(provider => provider.GetService<IHelpDeskConfig>());
+            services.AddScoped<IHelpDeskConnectionConfig>(provider => provider.GetService<IHelpDeskConfig>());
+
+            services.AddSingleton<IApiUrls, ApiUrls>();
+            services.AddScoped<IEndpoint>(provider => new TpRestClient(provider.GetService<IHelpDeskConnectionConfig>()));
+            services.AddScoped<IResponseHandlingEndpoint, ResponseHandlingEndpoint>();
+            services.AddScoped<IResponseHandler, ResponseHandlers>();
+            services.AddScoped<IRepository, Repository>();
+            services.AddScoped<TpFileClient>();
+            services.AddScoped<TpAttachmentClient>();
+            services.AddScoped<IAttachmentClient>(provider => provider.GetService<TpAttachmentClient>());
+            services.AddScoped<AttachmentsUrlReplacer>();
+            services.AddSingleton<MergeConfigStrategy>();
+            services.AddSingleton<IFileStorage>(new FileStorageMonitoringDecorator(new LocalFileStorage()));
+            services.AddScoped<UserDataFilter>();
+            services.AddScoped(provider => provider.GetService<UserDataFilter>().UserData);
+            typeof(UseCaseAttribute).Assembly.GetTypes()
+                .Where(type => type.GetCustomAttribute<UseCaseAttribute>() != null)
+                .ToList()
+                .ForEach(type => services.AddScoped(type));
+        }
+
+        public void Configure(IApplicationBuilder app)
+        {
+            app.MonitorResponse();
+            app.UseHealthCheck();
+            app.UseVersion();
+            app.UseExceptionHandler("/" + ErrorController.Name + "/500");
+            app.UseStatusCodePagesWithReExecute("/" + ErrorController.Name + "/{0}");
+            app.UseMiddleware<OnSiteHostingMiddleware>();
+            app.UseStaticFiles();
+            app.UseRouting();
+            app.UseCors();
+            app.UseAuthentication();
+            app.UseAuthorization();
+            app.UseEndpoints(endpoints => endpoints.MapControllerRoute("default", "{controller=Main}/{action=Index}"));
+        }
+    }
+}
