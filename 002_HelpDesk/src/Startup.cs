@@ -17,6 +17,8 @@ using HelpDesk.Web.Middlewares;
 using HelpDesk.Web.Mvc;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Diagnostics;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Serialization;
@@ -39,7 +41,8 @@ namespace HelpDesk
 
         public void ConfigureServices(IServiceCollection services)
         {
-            services.AddControllersWithViews()
+            // Conventional MVC routing: the controllers build their redirects with UrlHelper.
+            services.AddControllersWithViews(options => options.EnableEndpointRouting = false)
                 .AddNewtonsoftJson(options => options.SerializerSettings.ContractResolver = new DefaultContractResolver());
             services.AddCors(options => options.AddPolicy("Allow-All-Origins",
                 policy => policy.AllowAnyOrigin().AllowAnyHeader().AllowAnyMethod()));
@@ -93,13 +96,19 @@ namespace HelpDesk
             app.UseVersion();
             app.UseExceptionHandler("/" + ErrorController.Name + "/500");
             app.UseStatusCodePagesWithReExecute("/" + ErrorController.Name + "/{0}");
+            // The error page answers GET, whatever the method of the request that failed.
+            app.Use((context, next) =>
+            {
+                if (context.Features.Get<IExceptionHandlerFeature>() != null || context.Features.Get<IStatusCodeReExecuteFeature>() != null)
+                {
+                    context.Request.Method = HttpMethods.Get;
+                }
+                return next();
+            });
             app.UseMiddleware<OnSiteHostingMiddleware>();
             app.UseStaticFiles();
-            app.UseRouting();
-            app.UseCors();
             app.UseAuthentication();
-            app.UseAuthorization();
-            app.UseEndpoints(endpoints => endpoints.MapControllerRoute("default", "{controller=Main}/{action=Index}"));
+            app.UseMvc(routes => routes.MapRoute("default", "{controller=Main}/{action=Index}"));
         }
     }
 }

@@ -318,7 +318,7 @@ namespace TrackerServer
                 var result = new JObject();
                 foreach (var field in fields)
                 {
-                    result[field.Key] = _store.Output(field.Value(item));
+                    result[field.Key] = _store.Field(field.Value(item));
                 }
                 return result;
             };

@@ -114,6 +114,17 @@ namespace TrackerServer
         }
 
         /// <summary>
+        /// A selected field: another stored entity is given as its id and name.
+        /// </summary>
+        public JToken Field(JToken value)
+        {
+            if (value is JArray array) return new JArray(array.Select(Field));
+            if (value is JObject entity && entity[ResourceKey] != null)
+                return new JObject { ["id"] = entity["id"], ["name"] = entity["name"] };
+            return Output(value);
+        }
+
+        /// <summary>
         /// What a reply carries of a value: stored entities without their hidden fields; an
         /// entity's references stay {"id": n}.
         /// </summary>

@@ -270,8 +270,18 @@ namespace TrackerServer
                     continue;
                 }
                 var existing = entity.Properties().FirstOrDefault(p => p.Name.Equals(property.Name, StringComparison.OrdinalIgnoreCase));
-                entity[existing?.Name ?? property.Name] = property.Value;
+                entity[existing?.Name ?? property.Name] = Reference(property.Value);
             }
+        }
+
+        /// <summary>
+        /// A reference to another entity is kept as its id alone.
+        /// </summary>
+        private static JToken Reference(JToken value)
+        {
+            if (value is JArray array && array.All(member => member is JObject o && o["id"] != null))
+                return new JArray(array.Select(Reference));
+            return value is JObject reference && reference["id"] != null ? new JObject { ["id"] = reference["id"] } : value;
         }
 
         private JToken Delete(HttpContext context, string resource, int id)
@@ -392,8 +402,8 @@ namespace TrackerServer
             }
             var text = await new StreamReader(context.Request.Body).ReadToEndAsync();
             var body = string.IsNullOrWhiteSpace(text) ? new JObject() : JToken.Parse(text);
-            // Field names are read without regard to case: they arrive camelCased.
-            foreach (var property in ((JContainer)body).DescendantsAndSelf().OfType<JProperty>().ToList())
+            // Field names are read without regard to case: they are camelCased, innermost first.
+            foreach (var property in ((JContainer)body).DescendantsAndSelf().OfType<JProperty>().Reverse().ToList())
             {
                 property.Replace(new JProperty(QueryLanguage.CamelCase(property.Name), property.Value));
             }
