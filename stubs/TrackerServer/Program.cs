@@ -5,6 +5,7 @@
 using System;
 using System.IO;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace TrackerServer
 {
@@ -18,9 +19,10 @@ namespace TrackerServer
 
         public static WebApplication Create(string[] args, string dataFile)
         {
-            var app = WebApplication.CreateBuilder(args).Build();
-            var tracker = new Tracker(new Store(dataFile));
-            app.Run(tracker.Handle);
+            var builder = WebApplication.CreateBuilder(args);
+            builder.Services.AddSingleton(new Tracker(new Store(dataFile)));
+            var app = builder.Build();
+            app.Run(app.Services.GetRequiredService<Tracker>().Handle);
             return app;
         }
     }
