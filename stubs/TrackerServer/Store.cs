@@ -19,7 +19,7 @@ namespace TrackerServer
             { "requestType", "requestTypes" }, { "company", "companies" }, { "workflow", "workflows" }
         };
 
-        private static readonly string[] Hidden = { ResourceKey, "password", "content", "mimeType", "avatar", "tempAvatar" };
+        private static readonly string[] Hidden = { ResourceKey, "password", "content", "avatar", "tempAvatar" };
 
         public Store(string dataFile)
         {

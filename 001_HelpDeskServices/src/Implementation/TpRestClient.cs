@@ -66,7 +66,7 @@ namespace HelpDesk.Services.Implementation
                     .AddJsonBody(parameters);
             }
 
-            var response = await client.ExecuteTaskAsync<T>(request);
+            var response = Reached(await client.ExecuteTaskAsync<T>(request));
 
             return new RestResponse<T>
             {
@@ -86,7 +86,7 @@ namespace HelpDesk.Services.Implementation
                 request.AddJsonBody(data);
             }
 
-            var response = await client.ExecuteTaskAsync<T>(request);
+            var response = Reached(await client.ExecuteTaskAsync<T>(request));
 
             return new RestResponse<T>
             {
@@ -117,7 +117,7 @@ namespace HelpDesk.Services.Implementation
                 request.AddJsonBody(data);
             }
 
-            var response = await client.ExecuteTaskAsync(request);
+            var response = Reached(await client.ExecuteTaskAsync(request));
 
             return new RestResponse
             {
@@ -136,6 +136,19 @@ namespace HelpDesk.Services.Implementation
             request.AddQueryParameter("format", "json");
 
             return request;
+        }
+
+        /// <summary>
+        /// RestSharp keeps a transport failure in the response; a server that can't be reached
+        /// surfaces as its WebException, which ResponseHandlingEndpoint reports as unavailable.
+        /// </summary>
+        private static TResponse Reached<TResponse>(TResponse response) where TResponse : RestSharp.IRestResponse
+        {
+            if (response.ErrorException is System.Net.WebException)
+            {
+                throw response.ErrorException;
+            }
+            return response;
         }
 
         /// <summary>
