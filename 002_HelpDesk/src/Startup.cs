@@ -7,7 +7,11 @@ using HelpDesk.Filters;
 using HelpDesk.Middlewares;
 using HelpDesk.Services.Attributes;
 using HelpDesk.Services.Implementation;
+using HelpDesk.Services.Implementation.ObjectStorage;
+using StatsN;
+using AccountNameParser = HelpDesk.Services.Implementation.Hosting.AccountNameParser;
 using IAccountNameProvider = HelpDesk.Services.Implementation.Hosting.IAccountNameProvider;
+using OnDemandHostingValues = HelpDesk.Services.Implementation.Hosting.OnDemandHostingValues;
 using HelpDesk.Services.Implementation.Monitoring;
 using HelpDesk.Services.Interfaces;
 using HelpDesk.Services.Interfaces.Network;
@@ -39,6 +43,8 @@ namespace HelpDesk
             StartupLogs.ConfigureSerilog(env);
         }
 
+        private bool IsOnDemand => _env.IsOnDemand() || _env.IsLocalOnDemand();
+
         public void ConfigureServices(IServiceCollection services)
         {
             // Conventional MVC routing: the controllers build their redirects with UrlHelper.
@@ -63,9 +69,24 @@ namespace HelpDesk
 
             services.AddSingleton<IConfiguration>(new ConfigurationDecorator(_configuration));
             services.AddScoped<IHelpDeskInfrastructureConfig, HelpDeskInfrastructureConfig>();
-            services.AddSingleton<IConfigRepository>(provider => new ConfigRepositoryMonitoringDecorator(
-                new OnSiteConfigRepository(provider.GetService<IConfiguration>())));
-            services.AddSingleton<IAccountNameProvider, OnSiteHostingValues>();
+            if (IsOnDemand)
+            {
+                // One portal for many accounts, each with its config in object storage.
+                var infrastructure = new HelpDeskInfrastructureConfig(new ConfigurationDecorator(_configuration));
+                services.AddSingleton<IConfigCache, InMemoryConfigCache>();
+                services.AddSingleton<IObjectStorageClient>(provider => new ObjectStorageClient(provider.GetService<IConfiguration>()));
+                services.AddSingleton<IConfigRepository>(provider => new ConfigRepositoryMonitoringDecorator(new OnDemandConfigRepository(
+                    provider.GetService<IAccountNameProvider>(), provider.GetService<IObjectStorageClient>(), provider.GetService<IConfigCache>())));
+                services.AddSingleton<IAccountNameProvider, OnDemandHostingValues>();
+                services.AddSingleton(provider => new AccountNameParser(provider.GetService<IHttpContextAccessor>(), infrastructure.CustomDomain));
+                services.AddSingleton<IStatsd>(new Statsd(infrastructure.StatsDHostUrl, infrastructure.StatsDHostPort));
+            }
+            else
+            {
+                services.AddSingleton<IConfigRepository>(provider => new ConfigRepositoryMonitoringDecorator(
+                    new OnSiteConfigRepository(provider.GetService<IConfiguration>())));
+                services.AddSingleton<IAccountNameProvider, OnSiteHostingValues>();
+            }
             services.AddScoped(provider => provider.GetService<IConfigRepository>().Get());
             services.AddScoped<IHelpDeskAppConfig>(provider => provider.GetService<IHelpDeskConfig>());
             services.AddScoped<IHelpDeskConnectionConfig>(provider => provider.GetService<IHelpDeskConfig>());
@@ -105,7 +126,18 @@ namespace HelpDesk
                 }
                 return next();
             });
-            app.UseMiddleware<OnSiteHostingMiddleware>();
+            if (IsOnDemand)
+            {
+                if (_env.IsOnDemand())
+                {
+                    app.UseMiddleware<OnDemandStatsMiddleware>();
+                }
+                app.UseMiddleware<OnDemandHostingMiddleware>();
+            }
+            else
+            {
+                app.UseMiddleware<OnSiteHostingMiddleware>();
+            }
             app.UseStaticFiles();
             app.UseAuthentication();
             app.UseMvc(routes => routes.MapRoute("default", "{controller=Main}/{action=Index}"));

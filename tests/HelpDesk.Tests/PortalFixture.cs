@@ -27,14 +27,18 @@ namespace HelpDesk.Tests
         public const string Token = "local-stand-in-token";
         private readonly Dictionary<string, string> _settings;
 
-        public Portal(Dictionary<string, string> settings = null, string environment = "Production")
+        public Portal(Dictionary<string, string> settings = null, string environment = "Production",
+            System.Func<Portal, Dictionary<string, string>> trackerSettings = null)
         {
             if (Directory.Exists("data")) Directory.Delete("data", true);
             Tracker = TrackerServer.Program.Create(new[] { "--urls", "http://127.0.0.1:0" }, Path.Combine(AppContext.BaseDirectory, "data.json"));
             Tracker.StartAsync().GetAwaiter().GetResult();
             TrackerUrl = Tracker.Urls.First();
             _settings = new Dictionary<string, string> { ["tpUrl"] = TrackerUrl };
-            foreach (var setting in settings ?? new Dictionary<string, string>()) _settings[setting.Key] = setting.Value;
+            foreach (var setting in (settings ?? new Dictionary<string, string>()).Concat(trackerSettings?.Invoke(this) ?? new Dictionary<string, string>()))
+            {
+                _settings[setting.Key] = setting.Value;
+            }
             Environment = environment;
         }
 
