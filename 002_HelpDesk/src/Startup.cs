@@ -67,12 +67,13 @@ namespace HelpDesk
             services.AddScoped<IAuthorizationHandler, GuestAllowedAuthorizationHandler>();
             services.AddHttpContextAccessor();
 
-            services.AddSingleton<IConfiguration>(new ConfigurationDecorator(_configuration));
+            var configuration = new ConfigurationDecorator(_configuration);
+            services.AddSingleton<IConfiguration>(configuration);
             services.AddScoped<IHelpDeskInfrastructureConfig, HelpDeskInfrastructureConfig>();
             if (IsOnDemand)
             {
                 // One portal for many accounts, each with its config in object storage.
-                var infrastructure = new HelpDeskInfrastructureConfig(new ConfigurationDecorator(_configuration));
+                var infrastructure = new HelpDeskInfrastructureConfig(configuration);
                 services.AddSingleton<IConfigCache, InMemoryConfigCache>();
                 services.AddSingleton<IObjectStorageClient>(provider => new ObjectStorageClient(provider.GetService<IConfiguration>()));
                 services.AddSingleton<IConfigRepository>(provider => new ConfigRepositoryMonitoringDecorator(new OnDemandConfigRepository(

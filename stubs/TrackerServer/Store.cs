@@ -50,12 +50,6 @@ namespace TrackerServer
                 .FirstOrDefault(entity => (int?)entity["id"] == id);
         }
 
-        public JObject FindAny(int id)
-        {
-            return Data.Properties().Where(p => p.Value is JArray).SelectMany(p => p.Value.Children<JObject>())
-                .FirstOrDefault(entity => (int?)entity["id"] == id);
-        }
-
         public int NextId()
         {
             return Data.Properties().Where(p => p.Value is JArray).SelectMany(p => p.Value.Children<JObject>())

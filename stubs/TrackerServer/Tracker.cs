@@ -244,7 +244,7 @@ namespace TrackerServer
             }
         }
 
-        public string ActivationHash(string token, string date)
+        private string ActivationHash(string token, string date)
         {
             var hash = MD5.HashData(Encoding.UTF8.GetBytes($"{token}:{date}:{_store.Data["activationSalt"]}"));
             return string.Concat(hash.Select(b => b.ToString("X2")));
