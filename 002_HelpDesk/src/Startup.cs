@@ -26,6 +26,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Serialization;
+using Prometheus;
 using IApiUrls = HelpDesk.Services.Interfaces.Network.IApiUrls;
 using IEndpoint = HelpDesk.Services.Interfaces.Network.IEndpoint;
 
@@ -116,6 +117,7 @@ namespace HelpDesk
             app.MonitorResponse();
             app.UseHealthCheck();
             app.UseVersion();
+            app.UseMetricServer();
             app.UseExceptionHandler("/" + ErrorController.Name + "/500");
             app.UseStatusCodePagesWithReExecute("/" + ErrorController.Name + "/{0}");
             // The error page answers GET, whatever the method of the request that failed.

@@ -25,15 +25,10 @@ namespace HelpDesk.Tests
                 var client = portal.Client();
                 Assert.Equal(HttpStatusCode.OK, (await client.GetAsync("/health")).StatusCode);
                 Assert.NotEmpty(await client.GetStringAsync("/version"));
-                Assert.Contains("response_time_count", Serialize(Prometheus.Metrics.DefaultRegistry));
+                Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync("/no/such/page")).StatusCode);
+                var metrics = await client.GetStringAsync("/metrics");
+                Assert.Contains("response_time_count{app=\"servicedesk\",method=\"GET\",path=\"/no/such/page\",status=\"404\"}", metrics);
             }
-        }
-
-        private static string Serialize(Prometheus.CollectorRegistry registry)
-        {
-            var stream = new System.IO.MemoryStream();
-            registry.CollectAndExportAsTextAsync(stream).GetAwaiter().GetResult();
-            return System.Text.Encoding.UTF8.GetString(stream.ToArray());
         }
 
         [Fact]
