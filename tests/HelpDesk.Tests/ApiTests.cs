@@ -32,6 +32,9 @@ namespace HelpDesk.Tests
                 Assert.True((bool)crash["IsVoted"]);
                 Assert.Equal(2, (int)crash["VotesCount"]);
                 Assert.Contains("/api/v1/request/200/attachment/400", (string)crash["Description"]);
+
+                var multiLine = (JArray)await (await client.GetAsync("/api/v1/request?orderBy=id&where=" + WebUtility.UrlEncode("id = 202 or\nid = 200"))).ReadJson();
+                Assert.Equal(new[] { 200, 202 }, multiLine.Select(r => (int)r["Id"]));
             }
         }
 
@@ -161,6 +164,8 @@ namespace HelpDesk.Tests
             {
                 var client = await portal.SignedIn("sam@customer.example", "sam");
                 Assert.Equal(HttpStatusCode.Forbidden, (await client.DeleteAsync("/api/v1/request/200/attachment/400")).StatusCode);
+                var owner = await portal.SignedIn("rita@customer.example", "rita");
+                Assert.Equal(HttpStatusCode.Forbidden, (await owner.DeleteAsync("/api/v1/request/201/attachment/400")).StatusCode);
                 Assert.Single(await portal.Tracked("attachments", "{id}", "id=400"));
             }
         }

@@ -48,6 +48,7 @@ namespace HelpDesk.Tests
 
             var other = Assert.Throws<ErrorResponseException>(() => Handle(HttpStatusCode.BadRequest, "{\"message\":\"Broken\",\"innerException\":{\"message\":\"Inner\"}}"));
             Assert.Equal("Broken", other.Message);
+            Assert.Equal("Bad gateway", Assert.Throws<ErrorResponseException>(() => Handle(HttpStatusCode.BadGateway, "Bad gateway")).Message);
         }
 
         private static AttachmentsUrlReplacer Replacer()
@@ -167,6 +168,7 @@ namespace HelpDesk.Tests
         private class RecordingRepository : IRepository
         {
             public readonly List<string> Calls = new List<string>();
+            public bool FailSave;
 
             public Task<IList<TEntity>> GetAll<TEntity>(QueryParameters parameters = null)
             {
@@ -178,7 +180,7 @@ namespace HelpDesk.Tests
             public Task<TEntity> Save<TEntity>(TEntity entity) where TEntity : IdHolder, new()
             {
                 Calls.Add(entity is GlobalSettings settings ? $"notify {settings.NotifyRequester}/{settings.NotifyAutoCreatedRequester}" : "save " + typeof(TEntity).Name);
-                return Task.FromResult(entity);
+                return FailSave && !(entity is GlobalSettings) ? throw new ErrorResponseException("Email is taken") : Task.FromResult(entity);
             }
 
             public Task Delete<TEntity>(TEntity entity) where TEntity : IdHolder => throw new NotSupportedException();
@@ -195,6 +197,14 @@ namespace HelpDesk.Tests
             await new CreateRequesterUseCase(repository, notifications).CreateRequester(new Requester { Email = "a@x.example" });
 
             Assert.Equal(new[] { "get GlobalSettings", "notify False/False", "save Requester", "notify True/False" }, repository.Calls);
+
+            // A failed save still switches them back on, on sign-up and on a requester's profile.
+            var failing = new RecordingRepository { FailSave = true };
+            notifications = new DisableRequesterNotificationsUseCase(new GetGlobalSettingsUseCase(failing), new SetGlobalSettingsUseCase(failing));
+            await Assert.ThrowsAsync<ErrorResponseException>(() => new CreateRequesterUseCase(failing, notifications).CreateRequester(new Requester()));
+            await Assert.ThrowsAsync<ErrorResponseException>(() => new AuthenticationUseCase(null, null, failing, null, null, null, notifications).CreateRequester(new Requester()));
+            await Assert.ThrowsAsync<ErrorResponseException>(() => new UpdateProfileSettingsUseCase(failing, Requester, notifications).Save(new UserBase()));
+            Assert.Equal(3, failing.Calls.Count(call => call == "notify True/False"));
         }
     }
 }

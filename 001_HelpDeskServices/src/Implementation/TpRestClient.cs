@@ -152,14 +152,15 @@ namespace HelpDesk.Services.Implementation
         }
 
         /// <summary>
-        /// Removes line breaks and the whitespace around each line from a query expression.
+        /// Replaces line breaks and the whitespace around each line of a query expression with a
+        /// single space.
         /// </summary>
         public static string Q(string str)
         {
             // Joining the trimmed lines lets callers write multi-line filter expressions; a null
             // input gives an empty string.
             var replaced = str?.Split('\n').Select(s => s.Trim()) ?? Enumerable.Empty<string>();
-            return string.Join("", replaced);
+            return string.Join(" ", replaced);
         }
     }
 }

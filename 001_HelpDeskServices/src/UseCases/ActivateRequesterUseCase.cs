@@ -48,8 +48,15 @@ namespace HelpDesk.Services.UseCases
                 Password = requester.Password
             };
             await _disableNotificationsUseCase.DisableRequesterNotifications();
-            var saved = await _repository.Save(cleaned);
-            await _disableNotificationsUseCase.EnableRequesterNotifications();
+            Requester saved;
+            try
+            {
+                saved = await _repository.Save(cleaned);
+            }
+            finally
+            {
+                await _disableNotificationsUseCase.EnableRequesterNotifications();
+            }
 
             saved.Email = saved.Email ?? existing.Email;
             return saved;

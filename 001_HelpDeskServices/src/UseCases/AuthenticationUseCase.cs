@@ -73,11 +73,16 @@ namespace HelpDesk.Services.UseCases
 
         public async Task CreateRequester(Requester requester)
         {
-            // Notifications stay off only for the save. If Save throws,
-            // EnableRequesterNotifications is never reached and they remain disabled.
+            // Notifications stay off only for the save, and are turned on again even if it throws.
             await _disableNotificationsUseCase.DisableRequesterNotifications();
-            await _repository.Save(requester);
-            await _disableNotificationsUseCase.EnableRequesterNotifications();
+            try
+            {
+                await _repository.Save(requester);
+            }
+            finally
+            {
+                await _disableNotificationsUseCase.EnableRequesterNotifications();
+            }
         }
 
         private async Task<UseCaseResult<UserBase>> AuthorizeTpUser(string username, string password)

@@ -21,8 +21,14 @@ namespace HelpDesk.Services.UseCases
         public async Task CreateRequester(Requester requester)
         {
             await _disableNotificationsUseCase.DisableRequesterNotifications();
-            await _repository.Save(requester);
-            await _disableNotificationsUseCase.EnableRequesterNotifications();
+            try
+            {
+                await _repository.Save(requester);
+            }
+            finally
+            {
+                await _disableNotificationsUseCase.EnableRequesterNotifications();
+            }
         }
     }
 }

@@ -1,10 +1,12 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using HelpDesk.Services.Attributes;
 using HelpDesk.Services.Dto;
 using HelpDesk.Services.Implementation;
 using HelpDesk.Services.UseCases.Asserts;
+using HelpDesk.Services.UseCases.Exceptions;
 
 namespace HelpDesk.Services.UseCases
 {
@@ -30,6 +32,10 @@ namespace HelpDesk.Services.UseCases
             if (request != null)
             {
                 await _assertUserIsEditingOwnRequestUseCase.Assert(request, "You are not allowed to delete this attachment");
+                if (request.Attachments?.Any(attachment => attachment.Id == attachmentId) != true)
+                {
+                    throw new ActionForbiddenException("You are not allowed to delete this attachment");
+                }
                 HttpStatusCode code = await _tpAttachmentClient.DeleteAttachment(attachmentId);
             }
         }

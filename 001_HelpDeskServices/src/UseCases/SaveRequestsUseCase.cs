@@ -105,7 +105,7 @@ namespace HelpDesk.Services.UseCases {
                 Project = request.Project.PullId<Project>(),
                 Priority = request.Priority.PullId<Priority>(),
                 RequestType = request.RequestType.PullId<RequestType>(),
-                Requesters = request.Requesters,
+                Requesters = request.Id == null ? request.Requesters : null,
                 CustomFields = request.CustomFields,
             };
         }

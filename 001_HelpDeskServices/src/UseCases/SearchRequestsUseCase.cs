@@ -141,7 +141,7 @@ namespace HelpDesk.Services.UseCases
             var statesFilterMatch = Regex.Match(parameters.Where, EntityStateIdParameterRegex);
             if (statesFilterMatch.Success)
             {
-                var statesIds = statesFilterMatch.Groups["ids"].Value.Split(',');
+                var statesIds = statesFilterMatch.Groups["ids"].Value.Split(',').Select(id => id.Trim()).ToArray();
                 filters.Add(new ContainsFilter
                 {
                     Field = "EntityStateId",

@@ -53,11 +53,15 @@ namespace HelpDesk.Services.UseCases {
 
 		private async Task<Requester> UpdateRequesterProfile(UserBase user) {
 			Requester cleaned = new Requester(user);
-			// Requester notifications are turned off around the save and turned on again only
-			// after it succeeds.
+			// Requester notifications are turned off around the save and turned on again after
+			// it, whether it succeeds or throws.
 			await _disableNotificationsUseCase.DisableRequesterNotifications();
-			Requester saved = await _repository.Save(cleaned);
-			await _disableNotificationsUseCase.EnableRequesterNotifications();
+			Requester saved;
+			try {
+				saved = await _repository.Save(cleaned);
+			} finally {
+				await _disableNotificationsUseCase.EnableRequesterNotifications();
+			}
 			return saved;
 		}
 	}

@@ -14,8 +14,16 @@ namespace HelpDesk.Services.UseCases.ErrorHandling
 
         public void Handle(IRestResponse response)
         {
-            // Assumes a JSON body; an empty or non-JSON body is expected to be handled earlier.
-            var errorResponse = JsonConvert.DeserializeObject<ServerError<BaseServerError>>(response.RawContent);
+            // An empty body is handled earlier; a body that is not JSON is taken as the message.
+            ServerError<BaseServerError> errorResponse;
+            try
+            {
+                errorResponse = JsonConvert.DeserializeObject<ServerError<BaseServerError>>(response.RawContent);
+            }
+            catch (JsonException)
+            {
+                errorResponse = new ServerError<BaseServerError> { Message = response.RawContent };
+            }
             // Prefers the inner exception for details, falling back to the error field.
             var innerException = errorResponse.InnerException ?? errorResponse.Error;
             throw new ErrorResponseException(new ErrorResponse

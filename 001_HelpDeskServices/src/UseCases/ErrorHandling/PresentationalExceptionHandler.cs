@@ -11,9 +11,16 @@ namespace HelpDesk.Services.UseCases.ErrorHandling
     {
         public bool CanHandle(IRestResponse errorResponse)
         {
-            // The body is parsed once here and again in Handle; a null parse result makes this
-            // false.
-            return string.Equals(JsonConvert.DeserializeObject<ServerError<BaseServerError>>(errorResponse.RawContent)?.Type, "Presentational");
+            // The body is parsed once here and again in Handle; a null parse result or a body that
+            // is not JSON makes this false.
+            try
+            {
+                return string.Equals(JsonConvert.DeserializeObject<ServerError<BaseServerError>>(errorResponse.RawContent)?.Type, "Presentational");
+            }
+            catch (JsonException)
+            {
+                return false;
+            }
         }
 
         public void Handle(IRestResponse response)
