@@ -337,6 +337,11 @@ namespace HelpDesk.Tests
                 Assert.Equal("sam@customer.example", (string)activated["Email"]);
                 Assert.Equal("Samuel Smith", (string)(await (await client.GetAsync("/Auth/Status")).ReadJson())["userName"]);
                 await portal.SignedIn("sam@customer.example", "pw");
+
+                Assert.Equal(HttpStatusCode.Forbidden, (await portal.Client().PostAsync("/api/v1/profile/activate/21/avatar", Upload("image", new byte[] { 5 }, "a.png", "image/png"))).StatusCode);
+                Assert.Equal(HttpStatusCode.Forbidden, (await portal.Client().PostAsync("/api/v1/profile/activate/20/avatar?" + link, Upload("image", new byte[] { 5 }, "a.png", "image/png"))).StatusCode);
+                Assert.Equal(HttpStatusCode.NoContent, (await portal.Client().PostAsync("/api/v1/profile/activate/21/avatar?" + link, Upload("image", new byte[] { 5 }, "a.png", "image/png"))).StatusCode);
+                Assert.Equal(new byte[] { 5 }, await client.GetByteArrayAsync("/api/v1/user/21/avatar"));
             }
         }
 

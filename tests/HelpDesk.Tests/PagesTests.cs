@@ -1,6 +1,12 @@
 using System.Collections.Generic;
 using System.Net;
 using System.Threading.Tasks;
+using HelpDesk.Services.UseCases.Exceptions;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Controllers;
+using Microsoft.AspNetCore.Mvc.Filters;
+using Microsoft.AspNetCore.Routing;
 using Xunit;
 
 namespace HelpDesk.Tests
@@ -21,6 +27,10 @@ namespace HelpDesk.Tests
                 var status = await (await client.GetAsync("/Auth/Status")).ReadJson();
                 Assert.Equal("Rita Requester", (string)status["userName"]);
                 Assert.Equal(20, (int)status["userData"]["Id"]);
+
+                var external = await client.PostAsync("/Auth/Login?returnUrl=%2F%2Fevil.example%2Fx",
+                    Portal.Form(("EmailOrLogin", "rita@customer.example"), ("Password", "rita")));
+                Assert.Equal("/", external.Headers.Location.OriginalString);
             }
         }
 
@@ -50,6 +60,27 @@ namespace HelpDesk.Tests
                 Assert.Equal(HttpStatusCode.BadRequest, empty.StatusCode);
                 Assert.Contains("Email or login is required", await empty.Content.ReadAsStringAsync());
             }
+        }
+
+        [Fact]
+        public void FormErrors_ShowTheViewWithTheViewDataOfTheirOwnRequest()
+        {
+            // MVC shares one instance of a filter attribute between the requests of an action.
+            var filter = new Mvc.HandleUseCaseExceptionsAttribute();
+            ActionExecutingContext Executing() => new ActionExecutingContext(
+                new ActionContext(new DefaultHttpContext(), new RouteData(), new ControllerActionDescriptor { ActionName = "Login" }),
+                new List<IFilterMetadata>(), new Dictionary<string, object>(), new Probe());
+            var first = Executing();
+            filter.OnActionExecuting(first);
+            filter.OnActionExecuting(Executing());
+
+            var failed = new ExceptionContext(first, new List<IFilterMetadata>()) { Exception = new ErrorResponseException("Invalid") };
+            filter.OnException(failed);
+            Assert.Same(((Controller)first.Controller).ViewData, ((ViewResult)failed.Result).ViewData);
+        }
+
+        private class Probe : Controller
+        {
         }
 
         [Fact]

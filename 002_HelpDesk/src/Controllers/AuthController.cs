@@ -80,8 +80,8 @@ namespace HelpDesk.Controllers
             {
                 returnUrl = AppRoot.CombineWithRelativeUrl(returnUrl);
             }
-            // Without a return URL the user is sent to the application root.
-            return Redirect(returnUrl ?? AppRoot);
+            // Without a local return URL the user is sent to the application root.
+            return Redirect(returnUrl != null && Url.IsLocalUrl(returnUrl) ? returnUrl : AppRoot);
         }
 
         [Authorize("Guest-Disabled")]

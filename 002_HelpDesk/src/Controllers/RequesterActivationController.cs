@@ -7,6 +7,7 @@ using HelpDesk.Mvc;
 using HelpDesk.Services.Dto;
 using HelpDesk.Services.Interfaces;
 using HelpDesk.Services.UseCases;
+using HelpDesk.Services.UseCases.Exceptions;
 using System.Linq;
 
 namespace HelpDesk.Controllers
@@ -56,8 +57,13 @@ namespace HelpDesk.Controllers
         }
 
         [HttpPost("{userId:int}/avatar")]
-        public async Task<IActionResult> UploadCurrentUserAvatar(int userId, [FromForm]CropRectangle crop)
+        public async Task<IActionResult> UploadCurrentUserAvatar(int userId, string token, string date, string valid, [FromForm]CropRectangle crop)
         {
+            var requester = await _getRequesterActivationDataUseCase.Get(token, date, valid);
+            if (requester?.Id != userId)
+            {
+                throw new ActionForbiddenException("The activation link is not valid for this requester");
+            }
             var file = Request.Form.Files.FirstOrDefault();
             if (file != null && file.Length > 0)
             {

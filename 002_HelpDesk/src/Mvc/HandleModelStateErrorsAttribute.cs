@@ -15,13 +15,13 @@ namespace HelpDesk.Mvc
     /// </summary>
     public class HandleModelStateErrorsAttribute : Attribute, IActionFilter
     {
-        protected object Controller { get; set; }
+        private static readonly object ControllerKey = new object();
 
         public void OnActionExecuting(ActionExecutingContext context)
         {
-            // Stored so GetViewResult can reuse the controller's ViewData; the attribute instance
-            // may be shared, so this field holds the last controller seen.
-            Controller = context.Controller;
+            // Stored with the request so GetViewResult can reuse the controller's ViewData; the
+            // attribute instance may be shared between requests.
+            context.HttpContext.Items[ControllerKey] = context.Controller;
 
             if (!context.ModelState.IsValid)
             {
@@ -44,7 +44,7 @@ namespace HelpDesk.Mvc
         {
             var viewData = default(ViewDataDictionary);
 
-            var controller = Controller as Controller;
+            var controller = context.HttpContext.Items[ControllerKey] as Controller;
             if (controller != null)
                 viewData = controller.ViewData;
             else

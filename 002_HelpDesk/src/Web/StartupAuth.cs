@@ -53,12 +53,12 @@ namespace HelpDesk.Web
 					{
 						OnSigningIn = context =>
 						{
-							// All incoming items are dropped and only the reduced set is written
-							// back, which keeps the cookie small.
-							context.Properties.Items.Clear();
-
+							// The reduced set is read first, then all incoming items are dropped and
+							// only that set is written back, which keeps the cookie small.
 							IEnumerable<KeyValuePair<string, string>> properties =
-								context.Properties.ReduceAuthenticationProperties();
+								context.Properties.ReduceAuthenticationProperties().ToList();
+
+							context.Properties.Items.Clear();
 
 							properties.ForEach(item =>
 							{
@@ -171,8 +171,6 @@ namespace HelpDesk.Web
 									context.Principal.Identity.AuthenticationType,
 									ClaimTypes.Name,
 									ClaimTypes.Role));
-
-								context.Success();
 							}
 						};
 					});
