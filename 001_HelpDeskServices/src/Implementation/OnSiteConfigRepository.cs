@@ -46,7 +46,7 @@ namespace HelpDesk.Services.Implementation {
 			};
 		}
 
-		public void Save(IHelpDeskConfig config, string acount = null) {
+		public void Save(IHelpDeskConfig config, string account = null) {
 			if (config == null) {
 				throw new ArgumentNullException(nameof(config));
 			}

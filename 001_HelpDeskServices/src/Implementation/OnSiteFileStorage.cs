@@ -19,12 +19,12 @@ namespace HelpDesk.Services.Implementation
             var content = System.IO.File.ReadAllBytes(ResolvePath(name));
             // The content type comes from the text after the last dot, so "logo.png" gives
             // "image/png".
-            var exten = name.Substring(name.LastIndexOf(".") + 1);
+            var extension = name.Substring(name.LastIndexOf(".") + 1);
             return Task.FromResult(new File()
             {
                 Content = new MemoryStream(content),
                 FileName = name,
-                ContentType = "image/{0}".Fmt(exten)
+                ContentType = "image/{0}".Fmt(extension)
             });
         }
 

@@ -24,10 +24,10 @@ namespace HelpDesk.Services.Implementation
         /// </summary>
         private bool CanFitUrl(IRestClient client, IRestRequest request)
         {
-            var req = client.BuildUri(request);
+            var uri = client.BuildUri(request);
             // The 2048-character limit covers the whole absolute URI, including the base address,
             // path and every query parameter.
-            return req.AbsoluteUri.Length <= 2048;
+            return uri.AbsoluteUri.Length <= 2048;
         }
 
         public async Task<HelpDesk.Services.Interfaces.IRestResponse<object>> MakeAuthRequest(string url)

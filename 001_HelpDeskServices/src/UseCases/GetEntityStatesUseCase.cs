@@ -37,14 +37,14 @@ namespace HelpDesk.Services.UseCases
                 .Where(x => !string.IsNullOrEmpty(x))
                 .Select(w => $"({w})");
 
-            var qeury = new QueryParameters
+            var query = new QueryParameters
             {
                 Select = "{id,name,numericPriority,isInitial,isFinal,isPlanned,workflow:{process:{id: workflow.process.id}}}",
                 Where = string.Join(" and ", wheres),
                 OrderBy = "numericPriority",
                 Take = 1000
             };
-            return await _repository.GetAll<EntityState>(qeury);
+            return await _repository.GetAll<EntityState>(query);
         }
 
         public async Task<IList<EntityState>> GetRequestStatesForProducts(IList<int> productIds = null)

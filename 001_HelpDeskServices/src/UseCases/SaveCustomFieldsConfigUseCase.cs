@@ -22,8 +22,8 @@ namespace HelpDesk.Services.UseCases
 		public void Save(Dictionary<int, IEnumerable<string>> customFields)
 		{
 
-			var customfieldsConfig = customFields.ToDictionary(key => key.Key, val => string.Join(",", val.Value));
-			_saveConfigUseCase.UpdateFieldAndSave(nameof(InMemoryConfig.CustomFieldsPerProcess), customfieldsConfig);
+			var customFieldsConfig = customFields.ToDictionary(key => key.Key, val => string.Join(",", val.Value));
+			_saveConfigUseCase.UpdateFieldAndSave(nameof(InMemoryConfig.CustomFieldsPerProcess), customFieldsConfig);
 		}
 	}
 }

@@ -25,14 +25,14 @@ namespace HelpDesk.Services.UseCases
 			{
 				// Each project becomes one UpdateResource command with its own correlation id,
 				// sent together in a single batch.
-				var tasks = projects.Select(t => new ResourceCommandItem
+				var commands = projects.Select(t => new ResourceCommandItem
 				{
 					Name = "UpdateResource",
 					CorrelationId = System.Guid.NewGuid(),
 					Resource = t
 				});
 
-				await _repository.BatchSave(tasks);
+				await _repository.BatchSave(commands);
 			}
 		}
 	}

@@ -93,9 +93,9 @@ namespace HelpDesk.Services.UseCases
 
             if (author == null)
             {
-                var existedUser = await _getUsersUseCase.GetByLoginOrEmail(requester.Email);
-                if (existedUser != null)
-                    return existedUser;
+                var existingUser = await _getUsersUseCase.GetByLoginOrEmail(requester.Email);
+                if (existingUser != null)
+                    return existingUser;
                 
                 author = await _repository.Save(requester);
             }

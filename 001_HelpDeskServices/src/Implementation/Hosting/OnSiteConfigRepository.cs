@@ -48,7 +48,7 @@ namespace HelpDesk.Services.Implementation.Hosting
             };
         }
 
-        public void Save(IHelpDeskConfig config, string acount = null)
+        public void Save(IHelpDeskConfig config, string account = null)
         {
             if (config == null)
             {
