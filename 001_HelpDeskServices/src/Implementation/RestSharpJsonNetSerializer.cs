@@ -47,8 +47,7 @@ namespace HelpDesk.Services.Implementation
 
                     Serializer.Serialize(jsonTextWriter, obj);
 
-                    var result = stringWriter.ToString();
-                    return result;
+                    return stringWriter.ToString();
                 }
             }
         }

@@ -71,8 +71,7 @@ namespace HelpDesk.Services.Implementation
             // Sent as POST with a method-override header, so the server treats it as a DELETE.
             var request = CreateAuthRequest($"/api/v1/attachments.asmx/{attachmentId}", Method.POST);
             request.AddHeader("X-HTTP-Method-Override", "DELETE");
-            var id = new {id = attachmentId};
-            request.AddJsonBody(id);
+            request.AddJsonBody(new {id = attachmentId});
             var response = await client.ExecuteTaskAsync(request);
             // A failure status is returned to the caller rather than thrown.
             return response.StatusCode;

@@ -53,8 +53,7 @@ namespace HelpDesk.Services.Implementation
             var request = CreateFileRequest(url, file);
             var response = await client.ExecuteTaskAsync<TResponse>(request);
 
-            return response.
-            Data;
+            return response.Data;
         }
 
         protected RestRequest CreateFileRequest(string url, Dto.File file, string parameterName = "file")

@@ -95,18 +95,15 @@ namespace HelpDesk.Services.UseCases
                     password
                 });
 
-            var responseRaw = responseData;
             // A body opening with an HTML-like tag counts as failure even under a success status,
             // so a returned page is never taken as a valid staff login.
-            var success = !Regex.IsMatch(responseRaw.RawContent, "^<[^>]+>") && responseRaw.StatusCode.IsSuccessful();
+            var success = !Regex.IsMatch(responseData.RawContent, "^<[^>]+>") && responseData.StatusCode.IsSuccessful();
 
-            var result = new UseCaseResult<UserBase>
+            return new UseCaseResult<UserBase>
             {
                 Success = success,
                 Data = success ? await _getUsersUseCase.GetByLoginOrEmail(username) : null,
             };
-
-            return result;
         }
 
         private async Task<UseCaseResult<UserBase>> AuthorizeRequester(string email, string password)
@@ -120,13 +117,11 @@ namespace HelpDesk.Services.UseCases
             // Reads Data without a null check, so an empty response body would throw here.
             var credentialValidation = responseData.Data.IsValid;
 
-            var result = new UseCaseResult<UserBase>
+            return new UseCaseResult<UserBase>
             {
                 Success = credentialValidation,
                 Data = credentialValidation ? await _getRequestersUseCase.GetByEmail(email) : null,
             };
-
-            return result;
         }
 
         private class CredentialValidationModel

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Net;
 using System.Threading.Tasks;
 using HelpDesk.Services.Attributes;
 using HelpDesk.Services.Dto;
@@ -36,7 +35,7 @@ namespace HelpDesk.Services.UseCases
                 {
                     throw new ActionForbiddenException("You are not allowed to delete this attachment");
                 }
-                HttpStatusCode code = await _tpAttachmentClient.DeleteAttachment(attachmentId);
+                await _tpAttachmentClient.DeleteAttachment(attachmentId);
             }
         }
     }

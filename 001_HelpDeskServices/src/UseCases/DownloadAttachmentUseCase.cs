@@ -31,18 +31,14 @@ namespace HelpDesk.Services.UseCases
             var attachment = await GetAttachment(attachmentId, requestId);
             // Nothing is downloaded without a Uri, so a filtered or missing attachment yields null
             // instead of a client call.
-            var result = attachment?.Uri == null ? null : await _attachmentClient.GetAttachmentFile(attachment);
-            
-            return result;
+            return attachment?.Uri == null ? null : await _attachmentClient.GetAttachmentFile(attachment);
         }
 
         public async Task<AttachmentFile> DownloadAttachmentThumbnail(int attachmentId, int? requestId)
         {
             var attachment = await GetAttachment(attachmentId, requestId);
             // Checks Uri, not the thumbnail address, before asking for the thumbnail.
-            var result = attachment?.Uri == null ? null : await _attachmentClient.GetAttachmentThumbnail(attachment);
-
-            return result;
+            return attachment?.Uri == null ? null : await _attachmentClient.GetAttachmentThumbnail(attachment);
         }
 
         private async Task<Attachment> GetAttachment(int attachmentId, int? requestId)

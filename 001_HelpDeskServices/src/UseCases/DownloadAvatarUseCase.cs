@@ -32,9 +32,7 @@ namespace HelpDesk.Services.UseCases
             // escaping.
             Uri uri = new Uri($"{_connectionConfig.TpUrl}/avatar.ashx?UserId={requesterId}&size={size}");
 
-            var response = await _tpFileClient.DownloadFile(uri);
-
-            return response;
+            return await _tpFileClient.DownloadFile(uri);
         }
     }
 }

@@ -27,9 +27,7 @@ namespace HelpDesk.Services.UseCases
             var response = await _endpoint.Get<Attachment>(url, null);
 
             // This may be null when the response carries no data. Callers treat null as not found.
-            var attachment = response.Data;
-
-            return attachment;
+            return response.Data;
         }
     }
 }

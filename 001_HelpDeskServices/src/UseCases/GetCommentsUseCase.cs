@@ -57,8 +57,7 @@ namespace HelpDesk.Services.UseCases
             if (!hasAccessToRequest)
                 return new Comment[] {};
             
-            var comments = await GetAll("general.id = {0}".Fmt(requestId));
-            return comments;
+            return await GetAll("general.id = {0}".Fmt(requestId));
         }
 
         /// <summary>

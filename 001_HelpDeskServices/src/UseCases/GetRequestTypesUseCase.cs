@@ -17,7 +17,7 @@ namespace HelpDesk.Services.UseCases
 
 		public GetRequestTypesUseCase(IRepository repository)
 		{
-			this._repository = repository;
+			_repository = repository;
 		}
 
 		public async Task<IList<RequestType>> Get()
@@ -30,8 +30,7 @@ namespace HelpDesk.Services.UseCases
 				Take = 1000
 			};
 
-			var response = await _repository.GetAll<RequestType>(qp);
-			return response;
+			return await _repository.GetAll<RequestType>(qp);
 		}
 	}
 }

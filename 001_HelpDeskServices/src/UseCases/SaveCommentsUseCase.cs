@@ -69,13 +69,12 @@ namespace HelpDesk.Services.UseCases
 
 		private static Comment PullAllowedFields(Comment comment)
 		{
-			var allowedNewComment = new Comment
+			return new Comment
 			{
 				Description = comment.Description,
 				General = new General {Id = comment.General.Id},
 				ParentId = comment.ParentId
 			};
-			return allowedNewComment;
 		}
 	}
 }

@@ -76,10 +76,8 @@ namespace HelpDesk.Services.UseCases {
             // save.
             IList<int> freeAttachmentIds = _attachmentsUrlReplacer.GetFreeAttachmentIds(request.Description);
             _applyAttachmentsUrlReplaceUseCase.ApplyJalvarelUrls(request);
-            var savedRequest = await _repository.Save(request);
-
             // The saved copy is returned, so the caller gets the Id given on insert.
-            request = savedRequest;
+            request = await _repository.Save(request);
 
             // Linking happens after the save because it needs the request Id. Any failure is
             // swallowed, so the save still counts and later attachments in the list are skipped.

@@ -45,11 +45,10 @@ namespace HelpDesk.Services.UseCases {
 		}
 
 		private static Comment PullAllowedFields(Comment comment) {
-			Comment cleaned = new Comment {
+			return new Comment {
 				Id = comment.Id,
 				Description = comment.Description
 			};
-			return cleaned;
 		}
 
 		private void AssertOwner(Comment originalComment) {

@@ -30,8 +30,7 @@ namespace HelpDesk.Services.UseCases {
 					ContentType = contentType,
 					Content = ms
 				};
-				Attachment attachment = await _attachmentClient.PostAttachmentFile(attachmentFile, requestId);
-				return attachment;
+				return await _attachmentClient.PostAttachmentFile(attachmentFile, requestId);
 			}
 		}
 

@@ -244,9 +244,7 @@ namespace HelpDesk.Services.Implementation.ObjectStorage
         /// </summary>
         private RestRequest CreateRequest(string url, Method method)
         {
-            var request = new RestRequest(new Uri(url, UriKind.RelativeOrAbsolute), method);
-
-            return request;
+            return new RestRequest(new Uri(url, UriKind.RelativeOrAbsolute), method);
         }
 
         /// <summary>
