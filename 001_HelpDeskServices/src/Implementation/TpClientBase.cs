@@ -33,7 +33,7 @@ namespace HelpDesk.Services.Implementation
             // handler.
             client.ClearHandlers();
             var handler = new RestSharpJsonNetSerializer();
-            client.AddHandler("application/json", handler);
+            client.AddHandler(Formats.ApplicationJson, handler);
             
             return client;
         }

@@ -129,8 +129,8 @@ namespace HelpDesk.Services.Implementation
         protected override RestRequest CreateAuthRequest(string url, Method method)
         {
             var request = base.CreateAuthRequest(url, method);
-            request.AddHeader("Accept", "application/json");
-            request.AddHeader("Content-Type", "application/json");
+            request.AddHeader("Accept", Formats.ApplicationJson);
+            request.AddHeader("Content-Type", Formats.ApplicationJson);
             // Every request built here also asks for JSON through the format query parameter,
             // alongside the Accept header.
             request.AddQueryParameter("format", "json");
