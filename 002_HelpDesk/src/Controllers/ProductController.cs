@@ -31,7 +31,7 @@ namespace HelpDesk.Controllers
             return new ObjectResult(projects);
         }
 
-        [HttpGet("{id}/customfields", Name="GetCustomFeildsByProjectId")]
+        [HttpGet("{id}/customfields", Name="GetCustomFieldsByProjectId")]
         public async Task<IActionResult> GetCustomFieldsByProjectId(int id)
         {
             var customFields =await _getCustomFieldsDefinitionsUseCase.GetRequestCustomFieldsDefinitions(id, true);

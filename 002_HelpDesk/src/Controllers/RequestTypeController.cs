@@ -23,7 +23,7 @@ namespace HelpDesk.Controllers
         }
 
         [HttpGet]
-        public async Task<IActionResult> GetRequestPriorities()
+        public async Task<IActionResult> GetRequestTypes()
         {
             var result = await _getRequestTypesUseCase.Get();
             return new ObjectResult(result);

@@ -30,7 +30,7 @@ namespace HelpDesk.Controllers
         private readonly SaveCustomFieldsConfigUseCase _saveCustomFieldsConfigUseCase;
         private readonly SaveProjectUseCase _saveProjectUseCase;
         private readonly IConfigRepository _helpConfigRepository;
-        private readonly SaveHelpDeskConfigUseCase _saveHelpDeskConfigUse;
+        private readonly SaveHelpDeskConfigUseCase _saveHelpDeskConfigUseCase;
         private readonly IHostingEnvironment _env;
 
         public SystemSettingsController(
@@ -40,7 +40,7 @@ namespace HelpDesk.Controllers
             ApplyCustomFieldsFilterUseCase applyCustomFieldsFilterUseCase,
             SaveCustomFieldsConfigUseCase saveCustomFieldsConfigUseCase, 
             IConfigRepository helpConfigRepository,
-            SaveHelpDeskConfigUseCase saveHelpDeskConfigUse,
+            SaveHelpDeskConfigUseCase saveHelpDeskConfigUseCase,
             IHostingEnvironment env) 
             : base(appConfig)
         {
@@ -49,7 +49,7 @@ namespace HelpDesk.Controllers
             _applyCustomFieldsFilterUseCase = applyCustomFieldsFilterUseCase;
             _saveCustomFieldsConfigUseCase = saveCustomFieldsConfigUseCase;
             _helpConfigRepository = helpConfigRepository;
-            _saveHelpDeskConfigUse = saveHelpDeskConfigUse;
+            _saveHelpDeskConfigUseCase = saveHelpDeskConfigUseCase;
             _env = env;
         }
 
@@ -106,7 +106,7 @@ namespace HelpDesk.Controllers
                 Theme = model.Theme
             };
 
-            _saveHelpDeskConfigUse.Save(config);
+            _saveHelpDeskConfigUseCase.Save(config);
             // Returns the config as saved, not a re-read from the repository.
             return new ObjectResult(config);
         }
@@ -131,9 +131,9 @@ namespace HelpDesk.Controllers
             return NoContent();
         }
 
-        private IEnumerable<CustomField> ApplyCustomFieldsFilter(Process f)
+        private IEnumerable<CustomField> ApplyCustomFieldsFilter(Process process)
         {
-            return _applyCustomFieldsFilterUseCase.ApplyCustomFieldsFilter(f.CustomFields, f.Id.Value);
+            return _applyCustomFieldsFilterUseCase.ApplyCustomFieldsFilter(process.CustomFields, process.Id.Value);
         }
     }
 }

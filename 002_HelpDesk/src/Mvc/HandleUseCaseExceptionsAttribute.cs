@@ -27,8 +27,8 @@ namespace HelpDesk.Mvc
             FillResponseStatusCode(exc, context.HttpContext.Response);
 
             //if it doesn't have errors container return an empty result
-            var exeptionContainer = context.Exception as IHaveErrors;
-            if (exeptionContainer == null)
+            var exceptionContainer = context.Exception as IHaveErrors;
+            if (exceptionContainer == null)
             {
                 // Setting a result marks the exception as handled, so the caller gets only the
                 // status code and no body.
@@ -36,10 +36,10 @@ namespace HelpDesk.Mvc
                 return;
             }
 
-            FillModelStateWithErrors(exeptionContainer, context.ModelState);
+            FillModelStateWithErrors(exceptionContainer, context.ModelState);
 
             context.Result = context.HttpContext.Request.IsAjaxRequest()
-                                 ? GetAjaxResult(context.ModelState, exeptionContainer.ErrorType)
+                                 ? GetAjaxResult(context.ModelState, exceptionContainer.ErrorType)
                                  : GetViewResult(context);
         }
 

@@ -142,11 +142,11 @@ namespace HelpDesk.Web
 								AuthenticationUseCase authUseCase =
 									context.HttpContext.RequestServices.GetService<AuthenticationUseCase>();
 								// The provider must supply a NameIdentifier claim. Without it,
-								// taUserIdClaim is null and the next line throws.
-								Claim taUserIdClaim = context.Principal.Claims.FirstOrDefault(c => c.Type == ClaimTypes.NameIdentifier);
+								// userIdClaim is null and the next line throws.
+								Claim userIdClaim = context.Principal.Claims.FirstOrDefault(c => c.Type == ClaimTypes.NameIdentifier);
 
 								AuthenticationUseCase.UseCaseResult<UserBase> userResult =
-									await authUseCase.TryGetUserData(taUserIdClaim.Value);
+									await authUseCase.TryGetUserData(userIdClaim.Value);
 
 								if (!userResult.Success)
 								{
