@@ -123,7 +123,7 @@ namespace HelpDesk.Controllers
 
                 // The use case reports success as Uploaded == 1; any other value goes back as 400
                 // with the same result body, so the editor can show its error message.
-                return attachment.Uploaded != 1 ? BadRequest(attachment) : (IActionResult) new ObjectResult(attachment);
+                return attachment.Uploaded != 1 ? BadRequest(attachment) : new ObjectResult(attachment);
             }
             else
             {

@@ -34,7 +34,7 @@ namespace HelpDesk.Controllers
         [HttpGet("config")]
         public async Task<IActionResult> Config()
         {
-            var config = await _getHelpDeskConfig.Get((string)Request.Headers["Tp-Token"]);
+            var config = await _getHelpDeskConfig.Get(Request.Headers["Tp-Token"]);
 
             return new ObjectResult(config);
         }

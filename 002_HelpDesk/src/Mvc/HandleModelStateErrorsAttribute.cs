@@ -59,12 +59,11 @@ namespace HelpDesk.Mvc
             // This cast throws if the action isn't a controller action.
             var descriptor = (ControllerActionDescriptor)context.ActionDescriptor;
 
-            var result = new ViewResult
+            return new ViewResult
             {
                 ViewName = descriptor.ActionName,
                 ViewData = viewData
             };
-            return result;
         }
 
         protected IActionResult GetAjaxResult(ModelStateDictionary modelState, string errorType)
@@ -80,11 +79,9 @@ namespace HelpDesk.Mvc
         /// </summary>
         private static IDictionary<string, string[]> ToValidationErrorDetails(ModelStateDictionary modelState)
         {
-            var dictionary = modelState
+            return modelState
                 .Where(e => e.Value.Errors.Any())
                 .ToDictionary(kv => kv.Key, kv => kv.Value.Errors.Select(x => x.ErrorMessage).ToArray());
-
-            return dictionary;
         }
     }
 }
