@@ -31,7 +31,7 @@ namespace HelpDesk.Middlewares
             // every request.
             var accountName = accountParser.GetAccountName();
 
-            context.Items["X-Tp-Account"] = accountName;
+            context.Items[OnDemandHostingValues.TpAccountNameHeader] = accountName;
 
             var helpDeskConfig = tpConfigRepository.Get();
 
@@ -47,7 +47,7 @@ namespace HelpDesk.Middlewares
                 return;
             }
             
-            context.Response.Headers.Add("X-Tp-Account", accountName);
+            context.Response.Headers.Add(OnDemandHostingValues.TpAccountNameHeader, accountName);
             await _next(context);
         }
     }
