@@ -97,7 +97,7 @@ namespace TrackerServer
 
         private JArray Related(string resource, string reference, int? id)
         {
-            return new JArray(Collection(resource).Children<JObject>().Where(e => (int?)e[reference]?["id"] == id));
+            return new JArray(Collection(resource).Children<JObject>().Where(e => (int?)(e[reference] as JObject)?["id"] == id));
         }
 
         private JToken Resolve(JToken value, string resource)

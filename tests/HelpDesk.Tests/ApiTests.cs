@@ -152,6 +152,9 @@ namespace HelpDesk.Tests
                 var editor = await (await client.PostAsync("/api/v1/attachment", Upload("upload", new byte[] { 1 }, "e.png", "image/png"))).ReadJson();
                 Assert.Equal(1, (int)editor["Uploaded"]);
                 Assert.Equal(new byte[] { 1 }, await client.GetByteArrayAsync((string)editor["Url"]));
+                var request = await client.GetAsync("/api/v1/request/200");
+                Assert.Equal(HttpStatusCode.OK, request.StatusCode);
+                Assert.Equal(new[] { 400 }, (await request.ReadJson())["Attachments"].Select(a => (int)a["Id"]));
                 var quick = await client.PostAsync("/api/v1/attachment/quickupload?CkEditorFuncNum=7", Upload("upload", new byte[] { 2 }, "q.png", "image/png"));
                 Assert.Contains("window.parent.CKEDITOR.tools.callFunction(\"7\", \"/api/v1/attachment/", await quick.Content.ReadAsStringAsync());
             }
